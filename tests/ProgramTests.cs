@@ -1,0 +1,97 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Xunit;
+
+namespace RedguardFNTImporter.Tests
+{
+    // Runs the program's own Main with a user's arguments on small files written here.
+    public class ProgramTests : IDisposable
+    {
+        static readonly byte[] Header = Encoding.ASCII.GetBytes("header bytes");
+        static readonly byte[] End = Encoding.ASCII.GetBytes("END ");
+        // no entry is another one ×4, so imported texture colours map back to one index only
+        static readonly byte[] Palette = Enumerable.Range(0, 768).Select(i => (byte)(i % 3 == 0 ? i / 3 % 64 : i % 3 == 1 ? 63 - i / 3 % 64 : 32 + i / 3 % 8)).ToArray();
+
+        readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
+
+        public ProgramTests() => Directory.CreateDirectory(dir + "png");
+
+        public void Dispose() => Directory.Delete(dir, true);
+
+        static byte[] Join(params byte[][] parts) => parts.SelectMany(p => p).ToArray();
+
+        static byte[] Chunk(string name, byte[] data) => Join(Encoding.ASCII.GetBytes(name), BitConverter.GetBytes(data.Length).Reverse().ToArray(), data);
+
+        static byte[] Glyph(int unknown0, short width, short height, params byte[] pixels) =>
+            Join(BitConverter.GetBytes(unknown0), BitConverter.GetBytes((short)(unknown0 + 1)), BitConverter.GetBytes(width), BitConverter.GetBytes(height), pixels);
+
+        static byte[] Frame(byte flag, short width, short height, params byte[] pixels) =>
+            Join(BitConverter.GetBytes((short)256), BitConverter.GetBytes(width), BitConverter.GetBytes(height), new byte[] { 0, 0, 0, 0, flag, 0, 0, 0, 0, 0, 0, 0 }, pixels);
+
+        static byte[] Font(byte[] secondGlyph) =>
+            Join(Chunk("FNHD", Header), Chunk("BPAL", Palette), Chunk("FBMP", Join(Glyph(7, 2, 3, 1, 2, 3, 4, 5, 6), secondGlyph)), Chunk("RDAT", Header), End);
+
+        static byte[] Textures(byte[] secondFrame) =>
+            Join(Chunk("BMHD", Header), Chunk("BPAL", Palette), Chunk("BBMP", Join(Frame(1, 2, 2, 1, 2, 3, 4), secondFrame)), End);
+
+        static Color Entry(int index, int scale) => Color.FromArgb(Palette[index * 3] * scale, Palette[index * 3 + 1] * scale, Palette[index * 3 + 2] * scale);
+
+        static string Run(params string[] args)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assembly.Load("RedguardFNTImporter").EntryPoint.Invoke(null, new object[] { args });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        static void AssertPng(string path, int width, int height, int x, int y, Color expected)
+        {
+            using (Bitmap image = new Bitmap(path))
+            {
+                Assert.Equal(new Size(width, height), image.Size);
+                Assert.Equal(expected.ToArgb(), image.GetPixel(x, y).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ExtractWritesGlyphsInPaletteColours()
+        {
+            File.WriteAllBytes(dir + "FONT.FNT", Font(Glyph(9, 3, 1, 10, 11, 12)));
+
+            Assert.Contains("Export complete!", Run(dir + "FONT.FNT", dir + "png/"));
+
+            AssertPng(dir + "png/FONT_Index_1.png", 2, 3, 1, 2, Entry(6, 1));
+            AssertPng(dir + "png/FONT_Index_2.png", 3, 1, 2, 0, Entry(12, 1));
+        }
+
+        [Fact]
+        public void ExtractWritesTexturesInPaletteTimesFour()
+        {
+            File.WriteAllBytes(dir + "TEX.GXA", Textures(Frame(2, 3, 2, 20, 21, 22, 23, 24, 25)));
+
+            Assert.Contains("Export complete!", Run(dir + "TEX.GXA", dir + "png/"));
+
+            AssertPng(dir + "png/TEX_Texture_1.png", 2, 2, 0, 1, Entry(3, 4));
+            AssertPng(dir + "png/TEX_Texture_2.png", 3, 2, 1, 1, Entry(24, 4));
+        }
+
+        [Fact]
+        public void OtherArgumentCountsPrintUsage()
+        {
+            Assert.StartsWith("Usage:", Run());
+        }
+    }
+}
