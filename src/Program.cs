@@ -172,6 +172,7 @@ namespace RedguardFNTImporter
         private static void ImportFBMP(FNTStruct font, string importDir, string newFile)
         {
             string[] files = Directory.GetFiles(importDir, "*.png", SearchOption.TopDirectoryOnly);
+            Array.Sort(files);
             Bitmap importFile;
             Color temp;
 
@@ -258,6 +259,7 @@ namespace RedguardFNTImporter
         private static void ImportBBMP(FNTStruct font, string importDir, string newFile)
         {
             string[] files = Directory.GetFiles(importDir, "*.png", SearchOption.TopDirectoryOnly);
+            Array.Sort(files);
             Bitmap importFile;
             Color temp;
 

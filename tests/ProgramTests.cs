@@ -57,6 +57,18 @@ namespace RedguardFNTImporter.Tests
             return output.ToString();
         }
 
+        static void SavePng(string path, int width, params Color[] pixels)
+        {
+            using (Bitmap image = new Bitmap(width, pixels.Length / width))
+            {
+                for (int i = 0; i < pixels.Length; i++)
+                {
+                    image.SetPixel(i % width, i / width, pixels[i]);
+                }
+                image.Save(path, ImageFormat.Png);
+            }
+        }
+
         static void AssertPng(string path, int width, int height, int x, int y, Color expected)
         {
             using (Bitmap image = new Bitmap(path))
@@ -86,6 +98,50 @@ namespace RedguardFNTImporter.Tests
 
             AssertPng(dir + "png/TEX_Texture_1.png", 2, 2, 0, 1, Entry(3, 4));
             AssertPng(dir + "png/TEX_Texture_2.png", 3, 2, 1, 1, Entry(24, 4));
+        }
+
+        [Fact]
+        public void ImportPutsEachPngBackIntoItsOwnGlyph()
+        {
+            byte[] font = Font(Glyph(9, 3, 1, 10, 11, 12));
+            File.WriteAllBytes(dir + "FONT.FNT", font);
+            Run(dir + "FONT.FNT", dir + "png/");
+
+            Assert.Contains("Import complete!", Run(dir + "FONT.FNT", dir + "png/", dir + "SAME.FNT"));
+            Assert.Equal(font, File.ReadAllBytes(dir + "SAME.FNT"));
+
+            SavePng(dir + "png/FONT_Index_2.png", 2, Entry(30, 1), Entry(31, 1), Entry(32, 1), Entry(33, 1));
+            Run(dir + "FONT.FNT", dir + "png/", dir + "NEW.FNT");
+            Assert.Equal(Font(Glyph(9, 2, 2, 30, 31, 32, 33)), File.ReadAllBytes(dir + "NEW.FNT"));
+        }
+
+        [Fact]
+        public void ImportPutsEachPngBackIntoItsOwnFrame()
+        {
+            byte[] textures = Textures(Frame(2, 3, 2, 20, 21, 22, 23, 24, 25));
+            File.WriteAllBytes(dir + "TEX.GXA", textures);
+            Run(dir + "TEX.GXA", dir + "png/");
+
+            Assert.Contains("Import complete!", Run(dir + "TEX.GXA", dir + "png/", dir + "SAME.GXA"));
+            Assert.Equal(textures, File.ReadAllBytes(dir + "SAME.GXA"));
+
+            SavePng(dir + "png/TEX_Texture_2.png", 1, Entry(40, 4), Entry(41, 4));
+            Run(dir + "TEX.GXA", dir + "png/", dir + "NEW.GXA");
+            Assert.Equal(Textures(Frame(2, 1, 2, 40, 41)), File.ReadAllBytes(dir + "NEW.GXA"));
+        }
+
+        [Fact]
+        public void ImportReportsAColourOutsideThePaletteAndGoesOn()
+        {
+            File.WriteAllBytes(dir + "FONT.FNT", Font(Glyph(9, 3, 1, 10, 11, 12)));
+            Run(dir + "FONT.FNT", dir + "png/");
+            SavePng(dir + "png/FONT_Index_2.png", 2, Entry(30, 1), Color.FromArgb(1, 2, 3));
+
+            string output = Run(dir + "FONT.FNT", dir + "png/", dir + "NEW.FNT");
+
+            Assert.Contains("Cannot find color (1, 2, 3)", output);
+            Assert.Contains("Import complete!", output);
+            Assert.True(File.Exists(dir + "NEW.FNT"));
         }
 
         [Fact]
