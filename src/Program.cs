@@ -171,7 +171,7 @@ namespace RedguardFNTImporter
 
         private static void ImportFBMP(FNTStruct font, string importDir, string newFile)
         {
-            string[] files = Directory.GetFiles(importDir, "*.png", SearchOption.TopDirectoryOnly);
+            string[] files = Directory.GetFiles(importDir, "*_Index_*.png", SearchOption.TopDirectoryOnly);
             Array.Sort(files);
             Bitmap importFile;
             Color temp;
@@ -258,7 +258,7 @@ namespace RedguardFNTImporter
 
         private static void ImportBBMP(FNTStruct font, string importDir, string newFile)
         {
-            string[] files = Directory.GetFiles(importDir, "*.png", SearchOption.TopDirectoryOnly);
+            string[] files = Directory.GetFiles(importDir, "*_Texture_*.png", SearchOption.TopDirectoryOnly);
             Array.Sort(files);
             Bitmap importFile;
             Color temp;
@@ -290,7 +290,8 @@ namespace RedguardFNTImporter
                 {
                     for (int x = 0; x < importFile.Width; x++)
                     {
-                        res = cs.FindIndex(col => col == importFile.GetPixel(x, y));
+                        temp = importFile.GetPixel(x, y);
+                        res = cs.FindIndex(col => col.R * 4 == temp.R && col.G * 4 == temp.G && col.B * 4 == temp.B);
                         if (res == -1)
                         {
                             temp = importFile.GetPixel(x, y);

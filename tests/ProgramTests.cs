@@ -14,8 +14,8 @@ namespace RedguardFNTImporter.Tests
     {
         static readonly byte[] Header = Encoding.ASCII.GetBytes("header bytes");
         static readonly byte[] End = Encoding.ASCII.GetBytes("END ");
-        // no entry is another one ×4, so imported texture colours map back to one index only
-        static readonly byte[] Palette = Enumerable.Range(0, 768).Select(i => (byte)(i % 3 == 0 ? i / 3 % 64 : i % 3 == 1 ? 63 - i / 3 % 64 : 32 + i / 3 % 8)).ToArray();
+        // entry 200 is entry 21 ×4, the one such pair, so a texture colour must map back to its own index first
+        static readonly byte[] Palette = Enumerable.Range(0, 768).Select(i => (byte)(i / 3 == 21 ? 2 : i / 3 == 200 ? 8 : i % 3 == 0 ? i / 3 % 64 : i % 3 == 1 ? 63 - i / 3 % 64 : 32 + i / 3 % 8)).ToArray();
 
         readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
 
@@ -113,6 +113,13 @@ namespace RedguardFNTImporter.Tests
             SavePng(dir + "png/FONT_Index_2.png", 2, Entry(30, 1), Entry(31, 1), Entry(32, 1), Entry(33, 1));
             Run(dir + "FONT.FNT", dir + "png/", dir + "NEW.FNT");
             Assert.Equal(Font(Glyph(9, 2, 2, 30, 31, 32, 33)), File.ReadAllBytes(dir + "NEW.FNT"));
+
+            byte[] both = Join(Chunk("FNHD", Header), Chunk("BPAL", Palette), Chunk("FBMP", Glyph(7, 1, 1, 5)), Chunk("BBMP", Frame(1, 1, 1, 6)), End);
+            File.WriteAllBytes(dir + "BOTH.FNT", both);
+            Directory.CreateDirectory(dir + "both");
+            Run(dir + "BOTH.FNT", dir + "both/");
+            Run(dir + "BOTH.FNT", dir + "both/", dir + "BOTH_NEW.FNT");
+            Assert.Equal(both, File.ReadAllBytes(dir + "BOTH_NEW.FNT"));
         }
 
         [Fact]
