@@ -294,7 +294,6 @@ namespace RedguardFNTImporter
                         res = cs.FindIndex(col => col.R * 4 == temp.R && col.G * 4 == temp.G && col.B * 4 == temp.B);
                         if (res == -1)
                         {
-                            temp = importFile.GetPixel(x, y);
                             temp = Color.FromArgb(255, temp.R / 4, temp.G / 4, temp.B / 4);
                             res = cs.FindIndex(col => col == temp);
                             if (res == -1)
