@@ -251,7 +251,7 @@ namespace RedguardFNTImporter
                         bw.Write(font.StructsData[i].content);
                     }
                     // write END
-                    bw.Write(1162757152);
+                    bw.Write((int)FNTFormats.END);
                 }
             }
         }
@@ -338,7 +338,7 @@ namespace RedguardFNTImporter
                         bw.Write(font.StructsData[i].content);
                     }
                     // write END
-                    bw.Write(1162757152);
+                    bw.Write((int)FNTFormats.END);
                 }
             }
         }
