@@ -232,11 +232,11 @@ namespace RedguardFNTImporter
                     {
                         if (font.StructsData[i].type == FNTFormats.BPAL)
                         {
-                            font.StructsData[i] = (GeneralFormat)palette;
+                            font.StructsData[i] = palette;
                         }
                         else if (font.StructsData[i].type == FNTFormats.FBMP)
                         {
-                            font.StructsData[i] = (GeneralFormat)bmp;
+                            font.StructsData[i] = bmp;
                         }
                         else if (font.StructsData[i].type == FNTFormats.END)
                         {
@@ -319,11 +319,11 @@ namespace RedguardFNTImporter
                     {
                         if (font.StructsData[i].type == FNTFormats.BPAL)
                         {
-                            font.StructsData[i] = (GeneralFormat)palette;
+                            font.StructsData[i] = palette;
                         }
                         else if (font.StructsData[i].type == FNTFormats.BBMP)
                         {
-                            font.StructsData[i] = (GeneralFormat)bbmp;
+                            font.StructsData[i] = bbmp;
                         }
                         else if (font.StructsData[i].type == FNTFormats.END)
                         {
