@@ -111,26 +111,26 @@ namespace RedguardFNTImporter
             var bbmp = (BBMPStruct)font.StructsData.Find(x => x.type == FNTFormats.BBMP);
 
             string destination = string.Empty;
-            Bitmap bmpChar;
+            Bitmap bmpTexture;
             Color imgColor;
             int arrayIndex;
             byte colorIndex;
 
             for (int i = 0; i < bbmp.Textures.Count; i++)
             {
-                bmpChar = new Bitmap(bbmp.Textures[i].Width, bbmp.Textures[i].Height, PixelFormat.Format24bppRgb);
-                for (int y = 0; y < bmpChar.Height; y++)
+                bmpTexture = new Bitmap(bbmp.Textures[i].Width, bbmp.Textures[i].Height, PixelFormat.Format24bppRgb);
+                for (int y = 0; y < bmpTexture.Height; y++)
                 {
-                    for (int x = 0; x < bmpChar.Width; x++)
+                    for (int x = 0; x < bmpTexture.Width; x++)
                     {
                         arrayIndex = y * bbmp.Textures[i].Width + x;
                         colorIndex = bbmp.Textures[i].Content[arrayIndex];
                         imgColor = Color.FromArgb(0, palette.Palette[colorIndex][0] * 4, palette.Palette[colorIndex][1] * 4, palette.Palette[colorIndex][2] * 4);
-                        bmpChar.SetPixel(x, y, imgColor);
+                        bmpTexture.SetPixel(x, y, imgColor);
                     }
                 }
                 destination = outputDir + Path.GetFileNameWithoutExtension(inputFile) + "_Texture_" + (i + 1).ToString().PadLeft(bbmp.Textures.Count.ToString().Length, '0') + ".png";
-                bmpChar.Save(destination, ImageFormat.Png);
+                bmpTexture.Save(destination, ImageFormat.Png);
             }
         }
 
@@ -266,7 +266,7 @@ namespace RedguardFNTImporter
             var palette = (PaletteStruct)font.StructsData.Find(x => x.type == FNTFormats.BPAL);
             var bbmp = (BBMPStruct)font.StructsData.Find(x => x.type == FNTFormats.BBMP);
             List<BBMPTextureStruct> newTextures = new List<BBMPTextureStruct>();
-            BBMPTextureStruct temp_char;
+            BBMPTextureStruct temp_texture;
 
             List<Color> cs = new List<Color>();
             for (int i = 0; i < palette.Palette.Length; i++)
@@ -279,13 +279,13 @@ namespace RedguardFNTImporter
             {
                 importFile = new Bitmap(files[f]);
 
-                temp_char = new BBMPTextureStruct();
+                temp_texture = new BBMPTextureStruct();
 
-                temp_char.Type = bbmp.Textures[f].Type;
-                temp_char.Width = (short)importFile.Width;
-                temp_char.Height = (short)importFile.Height;
-                temp_char.Unknown = bbmp.Textures[f].Unknown;
-                temp_char.Content = new byte[temp_char.Width * temp_char.Height];
+                temp_texture.Type = bbmp.Textures[f].Type;
+                temp_texture.Width = (short)importFile.Width;
+                temp_texture.Height = (short)importFile.Height;
+                temp_texture.Unknown = bbmp.Textures[f].Unknown;
+                temp_texture.Content = new byte[temp_texture.Width * temp_texture.Height];
                 for (int y = 0; y < importFile.Height; y++)
                 {
                     for (int x = 0; x < importFile.Width; x++)
@@ -302,11 +302,11 @@ namespace RedguardFNTImporter
                             }
                         }
 
-                        temp_char.Content[y * importFile.Width + x] = (byte)res;
+                        temp_texture.Content[y * importFile.Width + x] = (byte)res;
                     }
                 }
 
-                newTextures.Add(temp_char);
+                newTextures.Add(temp_texture);
             }
 
             bbmp.Textures = newTextures;
